@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 
 namespace Sytazo.Updater;
@@ -92,7 +93,9 @@ internal class StartupArgs
             // positional form is used.
             if (!parameterString.Contains(";"))
             {
-                string[] array = (from s in parameterString.Split('-')
+                // Only a '-' at the start or after a space begins an option, so values such as
+                // "zh-CHS" keep their dashes.
+                string[] array = (from s in Regex.Split(parameterString, "(?:^| )-")
                     where !string.IsNullOrEmpty(s)
                     select s).ToArray();
                 foreach (string parameter in array)
@@ -178,8 +181,7 @@ internal class StartupArgs
                         case 0:
                         {
                             Sytazo.Updater.StartupType startupType2;
-                            // Unlike the named form, this parse is case-sensitive.
-                            startupType = (Enum.TryParse<Sytazo.Updater.StartupType>(parameters[0], out startupType2)
+                            startupType = (Enum.TryParse<Sytazo.Updater.StartupType>(parameters[0], ignoreCase: true, out startupType2)
                                 ? startupType2
                                 : startupType);
                             break;

@@ -1,0 +1,7 @@
+namespace Sytazo.Updater;
+
+internal enum PackageType
+{
+    Zip,
+    Exe
+}

@@ -1,0 +1,7 @@
+namespace Sytazo.Updater;
+
+internal enum UpdateType
+{
+    None,
+    Update
+}
