@@ -187,9 +187,7 @@ public partial class App
 
         Logger.LogMessage("To kill processes...");
 
-        // Strips ".exe" to get a process name, e.g. "Updater.exe" becomes "Updater".
-        var logger = GlobalConfig.UpdateFile.Replace(".exe", "");
-        string[] logger1 = {"Updater", logger};
+        string[] logger1 = GlobalConfig.UpdaterProcessNames;
         
         ProcessUtilities.TryToKillProcesses(config.Path, logger1, config.Processes);
         ProcessUtilities.TryToKillProcesses(config.Path, logger1, config.Processes);

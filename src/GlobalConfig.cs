@@ -105,6 +105,12 @@ internal static class GlobalConfig
         }
     }
 
+    /// <summary>
+    /// The updater's own process names, which ending the application's processes spares. Strips
+    /// ".exe" to get a process name, e.g. "Updater.exe" becomes "Updater".
+    /// </summary>
+    public static string[] UpdaterProcessNames => new[] { "Updater", UpdateFile.Replace(".exe", "") };
+
     public static string AppDataPath
     {
         get

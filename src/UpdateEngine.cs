@@ -98,8 +98,7 @@ internal static class UpdateEngine
         {
             OnStateChanged(UpdateState.Updating);
 
-            string[] updaterNames = { "Updater", GlobalConfig.UpdateFile.Replace(".exe", "") };
-            ProcessUtilities.TryToKillProcesses(config.Path, updaterNames, config.Processes);
+            ProcessUtilities.TryToKillProcesses(config.Path, GlobalConfig.UpdaterProcessNames, config.Processes);
 
             if (data.Package.Type == PackageType.Exe)
             {
