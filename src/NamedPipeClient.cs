@@ -29,7 +29,7 @@ internal class NamedPipeClient : IDisposable
                 _pipeClient.Connect(10000);
             }
 
-            using StreamWriter sw = new StreamWriter(_pipeClient);
+            using StreamWriter sw = new StreamWriter(_pipeClient, leaveOpen: true);
             sw.WriteLine(message);
             sw.Flush();
         }

@@ -33,9 +33,12 @@ internal static class NamedPipeServer
 
     public static void Stop()
     {
-        foreach (var item in PipeServers)
+        lock (PipeServers)
         {
-            item.Close();
+            foreach (var item in PipeServers)
+            {
+                item.Close();
+            }
         }
     }
 
@@ -46,7 +49,11 @@ internal static class NamedPipeServer
     private static void RunInner()
     {
         using NamedPipeServerStream pipeServer = CreateNewPipeServer();
-        PipeServers.Add(pipeServer);
+        lock (PipeServers)
+        {
+            PipeServers.Add(pipeServer);
+        }
+
         pipeServer.WaitForConnection();
         Run(_pipeName);
         try
@@ -67,6 +74,8 @@ internal static class NamedPipeServer
                     }
                 }
 
+                // ReadLine gives null once the client has gone; a broken pipe reports not connected.
+                isNotDisconnect = pipeServer.IsConnected;
                 Thread.Sleep(50);
             }
         }
