@@ -14,7 +14,7 @@ namespace Sytazo.Updater;
 /// </summary>
 internal class StartupArgs
 {
-    public Sytazo.Updater.StartupType StartupType { get; set; }
+    public StartupType StartupType { get; set; }
 
     public string Language { get; set; }
 
@@ -24,7 +24,7 @@ internal class StartupArgs
 
     public string CollectorKey { get; set; }
 
-    public System.Version Version { get; set; }
+    public Version Version { get; set; }
 
     public string InstallPath { get; set; }
 
@@ -45,8 +45,7 @@ internal class StartupArgs
     {
         PropertyInfo[] properties = GetType().GetProperties();
         StringBuilder sb = new StringBuilder();
-        PropertyInfo[] array = properties;
-        foreach (PropertyInfo propertyInfo in array)
+        foreach (PropertyInfo propertyInfo in properties)
         {
             if (propertyInfo == properties.Last())
             {
@@ -66,10 +65,10 @@ internal class StartupArgs
         string language = "en";
         string context = string.Empty;
         string collectorKey = string.Empty;
-        System.Version version = new System.Version();
+        Version version = new Version();
         string installPath = string.Empty;
         RequestedTask task = RequestedTask.All;
-        Sytazo.Updater.StartupType startupType = Sytazo.Updater.StartupType.UserStart;
+        StartupType startupType = StartupType.UserStart;
         bool isManual = true;
         string configFileName = GlobalConfig.UpdateConfigFile;
         // With no arguments, every option keeps the default set above.
@@ -128,9 +127,9 @@ internal class StartupArgs
                         case "type":
                         case "startuptype":
                         {
-                            Sytazo.Updater.StartupType startupType2;
-                            startupType = (Enum.TryParse<Sytazo.Updater.StartupType>(splitedParameter[1], ignoreCase: true, out startupType2)
-                                ? startupType2
+                            StartupType parsedStartupType;
+                            startupType = (Enum.TryParse<StartupType>(splitedParameter[1], ignoreCase: true, out parsedStartupType)
+                                ? parsedStartupType
                                 : startupType);
                             break;
                         }
@@ -151,7 +150,7 @@ internal class StartupArgs
                             break;
                         case "version":
                             // A value that fails to parse leaves Version null instead of 0.0.
-                            System.Version.TryParse(splitedParameter[1], out version);
+                            Version.TryParse(splitedParameter[1], out version);
                             break;
                         case "ismanual":
                             // Any value other than true or false (case-insensitive) makes IsManual
@@ -173,16 +172,16 @@ internal class StartupArgs
                 // The positional form is split on ';', space, ',', '.' and '/'. Index 0 is the
                 // startup type, 1 the language and 2 the task, and later tokens are ignored.
                 // Example: "UserStart;zh-CHS;All".
-                string[] parameters = parameterString.Split(new string[5] { ";", " ", ",", ".", "/" }, StringSplitOptions.None);
+                string[] parameters = parameterString.Split(new[] { ";", " ", ",", ".", "/" }, StringSplitOptions.None);
                 for (int j = 0; j < parameters.Length; j++)
                 {
                     switch (j)
                     {
                         case 0:
                         {
-                            Sytazo.Updater.StartupType startupType2;
-                            startupType = (Enum.TryParse<Sytazo.Updater.StartupType>(parameters[0], ignoreCase: true, out startupType2)
-                                ? startupType2
+                            StartupType parsedStartupType;
+                            startupType = (Enum.TryParse<StartupType>(parameters[0], ignoreCase: true, out parsedStartupType)
+                                ? parsedStartupType
                                 : startupType);
                             break;
                         }
@@ -224,13 +223,13 @@ internal class StartupArgs
         IsManual = isManual;
         InstallPath = installPath;
         ConfigFileName = configFileName;
-        Logger.LogMessage("The StartupArgs: " + GetPropertis() + ".");
+        Logger.LogMessage("The StartupArgs: " + GetProperties() + ".");
     }
 
     /// <summary>
     /// Formats the properties for the log as "Name=value &amp; Name=value".
     /// </summary>
-    private string GetPropertis()
+    private string GetProperties()
     {
         PropertyInfo[] properties = GetType().GetProperties();
         StringBuilder sb = new StringBuilder();

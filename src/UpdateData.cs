@@ -9,11 +9,11 @@ internal class UpdateData
 {
     public UpdateType UpdateType { get; }
 
-    public System.Version NewVersion { get; }
+    public Version NewVersion { get; }
 
     public UpdatePackage Package { get; }
 
-    public UpdateData(UpdateType type, System.Version newVersion = null, UpdatePackage package = null)
+    public UpdateData(UpdateType type, Version newVersion = null, UpdatePackage package = null)
     {
         UpdateType = type;
         NewVersion = newVersion;
