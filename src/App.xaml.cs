@@ -187,10 +187,10 @@ public partial class App
 
         Logger.LogMessage("To kill processes...");
 
-        string[] logger1 = GlobalConfig.UpdaterProcessNames;
+        string[] updaterProcessNames = GlobalConfig.UpdaterProcessNames;
         
-        ProcessUtilities.TryToKillProcesses(config.Path, logger1, config.Processes);
-        ProcessUtilities.TryToKillProcesses(config.Path, logger1, config.Processes);
+        ProcessUtilities.TryToKillProcesses(config.Path, updaterProcessNames, config.Processes);
+        ProcessUtilities.TryToKillProcesses(config.Path, updaterProcessNames, config.Processes);
 
         Logger.LogMessage("To restart...");
         GlobalUtilities.StartProcessViaExplorer(config.AppExePath);

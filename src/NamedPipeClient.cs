@@ -13,9 +13,9 @@ internal class NamedPipeClient : IDisposable
 
     private readonly NamedPipeClientStream _pipeClient;
 
-    public NamedPipeClient(string pipName)
+    public NamedPipeClient(string pipeName)
     {
-        _pipeClient = new NamedPipeClientStream(pipName);
+        _pipeClient = new NamedPipeClientStream(pipeName);
     }
 
     public void SendMessage(string message)

@@ -50,7 +50,7 @@ internal class UpdateConfig
         AppKey = appKey;
         RegistryKey = registryKey;
         AutoStart = autoStart;
-        GetDataFromRegister();
+        GetDataFromRegistry();
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ internal class UpdateConfig
             }
         }
 
-        GetDataFromRegister();
+        GetDataFromRegistry();
     }
 
     public override string ToString()
@@ -107,7 +107,7 @@ internal class UpdateConfig
     /// Any failure is logged. Values read before the failure stay assigned, and the rest keep their
     /// earlier values.
     /// </summary>
-    private void GetDataFromRegister()
+    private void GetDataFromRegistry()
     {
         try
         {
